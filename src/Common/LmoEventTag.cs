@@ -1,0 +1,13 @@
+namespace Telbeno.Lmo.Common
+{
+    /// <summary>
+    /// A tag on an event.
+    /// </summary>
+    public enum LmoEventTag
+    {
+        /// <summary>
+        /// No tag.
+        /// </summary>
+        None
+    }
+}
