@@ -108,7 +108,7 @@ namespace Telbeno.Lmo.Tests
             Preferences.Current.IsEventLogDisabled = false;
             LmoEventLogger.Current.InsertEvent(flushed, Guid.Empty, TextArguments("flushed"));
 
-            Assert.DoesNotContain(dropped.ToString(), WaitForStored(flushed));
+            WaitForStored(flushed);
             Assert.DoesNotContain(StoredFiles(), text => text.Contains(dropped.ToString()));
         }
 
