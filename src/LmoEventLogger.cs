@@ -18,6 +18,7 @@ namespace Telbeno.Lmo.EventsManager
         private static LmoEventLogger _currentInstance;
         private static Collection<LmoEvent> _eventMap = new Collection<LmoEvent>();
         private static Timer _eventFlushTimer = new Timer();
+        private static readonly object _currentInstanceLock = new object();
 
         public static int FlushInterval
         {
@@ -54,18 +55,20 @@ namespace Telbeno.Lmo.EventsManager
         {
             get
             {
-                // Two threads reaching this check together can each create an instance and call
-                // StartTimer, which adds a second Elapsed handler to the one shared timer, so
-                // every tick would flush twice.
-                if(_currentInstance==null)
+                // The lock lets only one thread create the instance and call StartTimer, so the
+                // one shared timer gets a single Elapsed handler.
+                lock (_currentInstanceLock)
                 {
-                    // All state is static, so the instance only gates the one-time timer start;
-                    // the first access to Current is what begins periodic flushing.
-                    _currentInstance = new LmoEventLogger();
-                    StartTimer();
-                    InitPin();
+                    if(_currentInstance==null)
+                    {
+                        // All state is static, so the instance only gates the one-time timer start;
+                        // the first access to Current is what begins periodic flushing.
+                        _currentInstance = new LmoEventLogger();
+                        StartTimer();
+                        InitPin();
+                    }
+                    return _currentInstance;
                 }
-                return _currentInstance;
             }
         }
        
@@ -101,7 +104,10 @@ namespace Telbeno.Lmo.EventsManager
             {
                 // Turning event logging off drops everything still queued, so events recorded
                 // before the switch are discarded instead of sent.
-                _eventMap.Clear();
+                lock (_eventMap)
+                {
+                    _eventMap.Clear();
+                }
                 return;
             }
             if(_eventMap.Count==0)
@@ -110,7 +116,7 @@ namespace Telbeno.Lmo.EventsManager
             }
 
             // Runs on a thread-pool thread because System.Timers.Timer raises Elapsed there, so it
-            // can overlap with InsertEvent adding to the same collection on another thread.
+            // can overlap with InsertEvent on another thread; the flush takes the same lock.
             InsertEventsToUserStoratge();
         }
 
@@ -122,13 +128,18 @@ namespace Telbeno.Lmo.EventsManager
             try
             {
                 NetworkUserStorageAreaService userStorageEventService = NetworkUserStorageAreaService.Current;
-                // The collection handed over is the same object that is cleared on the next line,
-                // not a copy, so whatever the asynchronous insert reads after this point sees
-                // fewer or no events.
-                userStorageEventService.InsertEventsAsync(_eventMap, Guid.Empty);
-                // Clearing happens only if getting the service and starting the insert did not
-                // throw; on an exception the queue is kept and retried on the next tick.
-                _eventMap.Clear();
+                // The lock keeps InsertEvent from adding between the insert and the clear, so no
+                // event is cleared unsent.
+                lock (_eventMap)
+                {
+                    // The collection handed over is the same object that is cleared on the next line,
+                    // not a copy, so whatever the asynchronous insert reads after this point sees
+                    // fewer or no events.
+                    userStorageEventService.InsertEventsAsync(_eventMap, Guid.Empty);
+                    // Clearing happens only if getting the service and starting the insert did not
+                    // throw; on an exception the queue is kept and retried on the next tick.
+                    _eventMap.Clear();
+                }
 
             }
             catch (Exception)
@@ -172,8 +183,7 @@ namespace Telbeno.Lmo.EventsManager
                 
                 lock (_eventMap)
                 {
-                    // Only adding takes this lock; the flush and clear in the timer path do not
-                    // take it.
+                    // The flush and the clear take this lock too.
                     _eventMap.Add(evt);
                 }
                 /// return true after event insertion

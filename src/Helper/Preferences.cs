@@ -6,6 +6,7 @@ namespace Telbeno.Lmo.Helper
     public class Preferences
     {
         private static Preferences _current;
+        private static readonly object _currentLock = new object();
 
         /// <summary>
         /// Gets the preferences, creating them on first use.
@@ -14,11 +15,15 @@ namespace Telbeno.Lmo.Helper
         {
             get
             {
-                if (_current == null)
+                // The lock lets only one thread create the preferences, so no value set on them is lost.
+                lock (_currentLock)
                 {
-                    _current = new Preferences();
+                    if (_current == null)
+                    {
+                        _current = new Preferences();
+                    }
+                    return _current;
                 }
-                return _current;
             }
         }
 
