@@ -97,8 +97,8 @@ namespace Telbeno.Lmo.Tests
             Assert.Contains("second text", WaitForStored(second));
 
             // Events added on another thread while flushes run are none of them lost.
-            string[] added = Enumerable.Range(0, 200).Select(i => Guid.NewGuid().ToString()).ToArray();
-            Thread adder = new Thread(() => Array.ForEach(added, id => { LmoEventLogger.Current.InsertEvent(Guid.Parse(id), Guid.Empty, TextArguments("added")); Thread.SpinWait(20000); }));
+            Guid[] added = Enumerable.Range(0, 200).Select(i => Guid.NewGuid()).ToArray();
+            Thread adder = new Thread(() => Array.ForEach(added, id => { LmoEventLogger.Current.InsertEvent(id, Guid.Empty, TextArguments("added")); Thread.SpinWait(20000); }));
             adder.Start();
             while (adder.IsAlive)
             {
@@ -106,11 +106,11 @@ namespace Telbeno.Lmo.Tests
                 Thread.SpinWait(20000);
             }
             LmoEventLogger.InsertEventsToUserStoratge();
-            string[] missing = added;
+            Guid[] missing = added;
             for (int attempt = 0; attempt < 50 && missing.Length > 0; attempt++, Thread.Sleep(100))
             {
                 HashSet<string> storedValues = new HashSet<string>(string.Concat(StoredFiles()).Split('"'));
-                missing = added.Where(id => !storedValues.Contains(id)).ToArray();
+                missing = added.Where(id => !storedValues.Contains(id.ToString())).ToArray();
             }
             Assert.Empty(missing);
         }
