@@ -85,18 +85,18 @@ namespace Telbeno.Lmo.EventsManager
             // FlushInterval is read as seconds, so a configured 45 gives 45000 ms. It is read once
             // here, so later configuration changes take effect only in a new process.
             _eventFlushTimer.Interval = new TimeSpan(0, 0, FlushInterval).TotalMilliseconds;
-            _eventFlushTimer.Elapsed += new ElapsedEventHandler(m_eventFlushTimer_Elapsed); 
+            _eventFlushTimer.Elapsed += new ElapsedEventHandler(EventFlushTimer_Elapsed); 
             // start the timer
            _eventFlushTimer.Start();
         }
 
         /// <summary>
-        /// Handles the Elapsed event of the m_eventFlushTimer control.
+        /// Handles the Elapsed event of the event flush timer.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.Timers.ElapsedEventArgs"/> instance containing the event data.</param>
         
-        static void m_eventFlushTimer_Elapsed(object sender, ElapsedEventArgs e)
+        static void EventFlushTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             /// if user disabled the events marked tracing then we will clear the event collection and return.
             /// I am not keeping any global variable to reduce the garbage in the memory
