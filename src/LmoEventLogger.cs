@@ -16,7 +16,7 @@ namespace Telbeno.Lmo.EventsManager
     public class LmoEventLogger
     {
         private static LmoEventLogger _currentInstance;
-        private static Collection<LmoEvent> _eventMap = new Collection<LmoEvent>();
+        private static Collection<LmoEvent> _eventQueue = new Collection<LmoEvent>();
         private static Timer _eventFlushTimer = new Timer();
         private static readonly object _currentInstanceLock = new object();
 
@@ -104,13 +104,13 @@ namespace Telbeno.Lmo.EventsManager
             {
                 // Turning event logging off drops everything still queued, so events recorded
                 // before the switch are discarded instead of sent.
-                lock (_eventMap)
+                lock (_eventQueue)
                 {
-                    _eventMap.Clear();
+                    _eventQueue.Clear();
                 }
                 return;
             }
-            if(_eventMap.Count==0)
+            if(_eventQueue.Count==0)
             {
                 return;
             }
@@ -130,15 +130,15 @@ namespace Telbeno.Lmo.EventsManager
                 NetworkUserStorageAreaService userStorageEventService = NetworkUserStorageAreaService.Current;
                 // The lock keeps InsertEvent from adding between the insert and the clear, so no
                 // event is cleared unsent.
-                lock (_eventMap)
+                lock (_eventQueue)
                 {
                     // The collection handed over is the same object that is cleared on the next line,
                     // not a copy, so whatever the asynchronous insert reads after this point sees
                     // fewer or no events.
-                    userStorageEventService.InsertEventsAsync(_eventMap, Guid.Empty);
+                    userStorageEventService.InsertEventsAsync(_eventQueue, Guid.Empty);
                     // Clearing happens only if getting the service and starting the insert did not
                     // throw; on an exception the queue is kept and retried on the next tick.
-                    _eventMap.Clear();
+                    _eventQueue.Clear();
                 }
 
             }
@@ -181,10 +181,10 @@ namespace Telbeno.Lmo.EventsManager
                 evt.Arguments.ParentEventId = ParentEventId;
                 /// add the LMO event to collection
                 
-                lock (_eventMap)
+                lock (_eventQueue)
                 {
                     // The flush and the clear take this lock too.
-                    _eventMap.Add(evt);
+                    _eventQueue.Add(evt);
                 }
                 /// return true after event insertion
                 return true;
