@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Telbeno.Lmo.Common;
 using System.Collections.ObjectModel;
 using System.Timers;
@@ -218,7 +217,7 @@ namespace Telbeno.Lmo.EventsManager
             // Local time, not UTC, is recorded for the event.
             args.EventDateTime = System.DateTime.Now;
             args.EventTag = LmoEventTag.None;
-            args.UserId = (Preferences.Current.CurrentTelbenoUserId);
+            args.UserId = Preferences.Current.CurrentTelbenoUserId;
             args.DocumentId = documentId;
             return args;
         }
@@ -241,7 +240,7 @@ namespace Telbeno.Lmo.EventsManager
             args.ActionType = LmoActionParameterType.Text;
             args.EventDateTime = System.DateTime.Now;
             args.EventTag = LmoEventTag.None;
-            args.UserId = (Preferences.Current.CurrentTelbenoUserId);
+            args.UserId = Preferences.Current.CurrentTelbenoUserId;
             args.DocumentId = documentId;
             args.EventText = eventText;
             return args;
@@ -268,11 +267,11 @@ namespace Telbeno.Lmo.EventsManager
             args.ActionPerformed = actionPerformed;
             // The int is cast to the enum without range checking, so an undefined SignalId is
             // stored as that raw number.
-            args.Signal = (CitationSignal)(SignalId);
+            args.Signal = (CitationSignal)SignalId;
             args.Citation.CitationUniqueText = citationUniqetext;
             args.Citation.CitationDisplayText = caseTitle;
             args.Citation.CitationPermaUrl = new Uri(caseUrl);
-            args.Citation.Signal = (CitationSignal)(SignalId);
+            args.Citation.Signal = (CitationSignal)SignalId;
             // The case title does double duty as the display text and the action parameter.
             args.ActionParameter = caseTitle;
             args.ActionType = LmoActionParameterType.Citation;
